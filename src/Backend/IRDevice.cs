@@ -167,7 +167,7 @@ namespace BDUT.Backend
 					case ActionState.ConfirmingDestination:
 						return "Confirming paths...";
 					case ActionState.Transfering:
-						return string.Format("Transferring file {0} ({1}/{2}", _currentTransferItem, _currentFileNum, _currentTransfers.Count);
+						return string.Format("Transferring file {0} ({1}/{2})", _currentTransferItem, _currentFileNum, _currentTransfers.Count);
 					case ActionState.Done:
 						return "Done!";
 					case ActionState.Canceled:
@@ -175,7 +175,7 @@ namespace BDUT.Backend
 					case ActionState.DeviceBlacklisted:
 						return "Blacklisted";
 					case ActionState.Error_NoAppOrNoAccess:
-						return "Error: the app does nto exist, or the destination folder is read-only";
+						return "Error: the app does not exist, or the destination folder is read-only";
 					case ActionState.Error_NotEnoughSpace:
 						return "Error: not enough space on device (only " + 
 								        string.Format("{0:F2}", _iOSDevice.getFreeDeviceCapacity() / 1000000.0) + " MB)";

@@ -114,7 +114,7 @@ namespace BDUT.UI.Main_Window
 
 
                 
-                MessageBox.Show(string.Format("This software is in demo mode and licensed for evaluation purposes only.  You have {0} day{1} remaining in the trail.", trialDaysLeft, trialDaysLeftSuffix),
+                MessageBox.Show(string.Format("This software is in demo mode and licensed for evaluation purposes only.  You have {0} day{1} remaining in the trial.", trialDaysLeft, trialDaysLeftSuffix),
                     "Bulk Device USB Transfer - DEMO MODE",
                     MessageBoxButton.OK);
             }));
