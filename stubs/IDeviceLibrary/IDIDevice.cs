@@ -110,14 +110,13 @@ namespace IDeviceLibrary
 		/// <summary>
 		/// Removes a file, or a folder with its contents.
 		/// </summary>
-		public bool DeleteFile(string path, string app, bool recursive)
+		public void DeleteFile(string path, string app, bool recursive)
 		{
 			string local = LocalPath(path, app);
 			if (Directory.Exists(local))
 				Directory.Delete(local, true);
 			else
 				File.Delete(local);
-			return true;
 		}
 
 		public void CancelTransfer()
