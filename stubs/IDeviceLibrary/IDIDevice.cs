@@ -79,6 +79,14 @@ namespace IDeviceLibrary
 			return Path.Combine(PhoneFolder, app);
 		}
 
+		/// <summary>
+		/// No app has an empty bundle ID.
+		/// </summary>
+		private bool IsInstalled(string app)
+		{
+			return !string.IsNullOrEmpty(app) && Directory.Exists(AppContainer(app));
+		}
+
 		private string LocalPath(string devPath, string app)
 		{
 			return Path.Combine(AppContainer(app), devPath.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
@@ -95,7 +103,7 @@ namespace IDeviceLibrary
 		/// </summary>
 		public bool CreateDirectory(string dir, string app)
 		{
-			if (!Directory.Exists(AppContainer(app)))
+			if (!IsInstalled(app))
 				return false;
 
 			Directory.CreateDirectory(LocalPath(dir, app));
@@ -133,7 +141,7 @@ namespace IDeviceLibrary
 		{
 			_cancel = false;
 			string local = LocalPath(devPath, app);
-			if (!Directory.Exists(AppContainer(app)) || (AskBeforeOverwritingSameFile && File.Exists(local)))
+			if (!IsInstalled(app) || (AskBeforeOverwritingSameFile && File.Exists(local)))
 				return false;
 
 			try
