@@ -52,10 +52,12 @@ namespace MPUpdater_WPF
 		}
 
 		/// <summary>
-		/// True when the user chose to download a newer version.
+		/// True when the user chose to download a newer version. The environment variable
+		/// UPDATE_URL, when set, takes the place of the given URL.
 		/// </summary>
 		private static bool Check(string url, bool manual)
 		{
+			url = Environment.GetEnvironmentVariable("UPDATE_URL") ?? url;
 			Version current = Assembly.GetEntryAssembly().GetName().Version;
 			Version newest;
 			string downloadPage;
