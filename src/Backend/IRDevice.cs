@@ -304,10 +304,10 @@ namespace BDUT.Backend
 					item.DestinationPath = destinationDir + "/" + fname;
 					item.DestinationService = destinationApp;
 					item.BytesTransfered = 0;
-					// Length throws for a missing source file, which ends StartTransfers before
-					// the thread starts.
+					// A source file missing by now counts as empty; thread_HandleTransfer reports
+					// it when its turn comes.
 					FileInfo info = new FileInfo(sfile.Path);
-					item.FileSize = info.Length;
+					item.FileSize = info.Exists ? info.Length : 0;
 					// An item is picked by thread_HandleTransfer only while BytesTransfered is 0
 					// and TriedTransfer is false.
 					item.TriedTransfer = false;
@@ -316,6 +316,8 @@ namespace BDUT.Backend
 				}
 			
 				_stopThreadNow    = false;
+				// A slot granted in an earlier run is not held any more.
+				MarkedByTrafficCop = false;
 				ChangeStateAndNotify(ActionState.WaitingInLine);
 				_transferThread   = new Thread(TransferThread);
 				_transferThread.Start();	
@@ -387,7 +389,7 @@ namespace BDUT.Backend
 			if (_transferThread != null) 
 			{
 				// Waits at most one second; the reference is dropped either way so a later start
-				// is possible.
+				// is possible, and a thread still running then ends at its next check.
 				_transferThread.Join(1000);
 			}
 			
@@ -410,12 +412,12 @@ namespace BDUT.Backend
 
 		/// <summary>
 		/// Each pass runs one step for the current state and picks up any state change on the next
-		/// pass. States with no case here only sleep. The loop ends only when the stop flag is set,
-		/// which Done does itself.
+		/// pass. The loop ends when the stop flag is set, when another thread has taken this one's
+		/// place, or on Done and every other state with no step of its own.
 		/// </summary>
 		private void TransferThread()
 		{
-			while (_stopThreadNow == false)
+			while (_stopThreadNow == false && _transferThread == Thread.CurrentThread)
 			{
 				switch (_currentState)
 				{
@@ -429,6 +431,7 @@ namespace BDUT.Backend
 					thread_HandleTransfer();
 					break;
 				case ActionState.Done:
+				default:
 					thread_HandleDone();
 					break;
 				}
@@ -436,8 +439,9 @@ namespace BDUT.Backend
 				Thread.Sleep(10);
 			}
 			
-			// Clearing the reference lets StartTransfers or AddFiles create a new thread.
-			_transferThread = null;
+			// Clearing the reference lets StartTransfers or AddFiles create a new thread; one they
+			// have created already keeps its reference.
+			Interlocked.CompareExchange(ref _transferThread, null, Thread.CurrentThread);
 		}
 
 		private static string PrefDestAppName()
@@ -470,16 +474,18 @@ namespace BDUT.Backend
 		{
 			string app = PrefDestAppName();
 			string dir = PrefDestPath();
-			if (_iOSDevice.Exists(dir, app) == false)
+			// HandleDisconnect may drop the handle while this step runs, so the step keeps its own.
+			IDIDevice iOSDevice = _iOSDevice;
+			if (iOSDevice.Exists(dir, app) == false)
 			{
 				// Up to 11 create attempts, 400 ms apart (about 4 seconds), before reporting the
 				// app as missing or read-only.
 				int countDown = 10;
-				bool created = _iOSDevice.CreateDirectory(dir, app);
+				bool created = iOSDevice.CreateDirectory(dir, app);
 				while (created == false && countDown > 0)
 				{
 					Thread.Sleep(400);
-					created = _iOSDevice.CreateDirectory(dir, app);
+					created = iOSDevice.CreateDirectory(dir, app);
 					countDown--;
 				}
 
@@ -493,23 +499,26 @@ namespace BDUT.Backend
 			// Erasing runs before the space check, so space freed here counts toward it.
 			if (Settings.Default.eraseTargetDirBeforeTransfer)
 			{
-				foreach (string child in _iOSDevice.GetContents(dir, app, false))
+				foreach (string child in iOSDevice.GetContents(dir, app, false))
 				{
 					string path = dir + "/" + child;
-					_iOSDevice.DeleteFile(path, app, false);
+					iOSDevice.DeleteFile(path, app, false);
 				}
 			}
 
 			// verify that we have enough capacity on the device
 			long overallBytesTransferring = 0;
-			foreach (IRTransferItem item in _currentTransfers)
+			lock (_currentTransfers)
 			{
-				overallBytesTransferring += item.FileSize;
+				foreach (IRTransferItem item in _currentTransfers)
+				{
+					overallBytesTransferring += item.FileSize;
+				}
 			}
 			
 			// The check counts every queued file, including ones that may later be skipped as
 			// already present.
-			if (_iOSDevice.getFreeDeviceCapacity() < overallBytesTransferring)
+			if (iOSDevice.getFreeDeviceCapacity() < overallBytesTransferring)
 			{
 				ChangeStateAndNotify(ActionState.Error_NotEnoughSpace);
 				return;
@@ -525,6 +534,8 @@ namespace BDUT.Backend
 		private void thread_HandleTransfer()
 		{
 			IRTransferItem nextTransfer = null;
+			// HandleDisconnect may drop the handle while this step runs, so the step keeps its own.
+			IDIDevice iOSDevice = _iOSDevice;
 			// One-based position of the chosen item, shown as "N/M".
 			int transferItemIndex = 1;
 			
@@ -546,8 +557,8 @@ namespace BDUT.Backend
 				lock (_currentTransfers)
 				{
 					_currentTransferItem = "";
-					// Sometimes a file fails to transfer while another succeeds.
-					// This means that the fractions done shows some error, so this is an error correction.
+					// A file's last progress update may fall short of its full size, so the
+					// fractions done are completed here.
 					_overallBytesSoFar = _overallTotalBytes;
 				}
 				
@@ -585,7 +596,7 @@ namespace BDUT.Backend
 			bool proceedWithTransfer = true;
 			// An existing file with overwrite off is counted as fully sent, so the fractions can
 			// still reach 1.
-			if (_iOSDevice.Exists(nextTransfer.DestinationPath, nextTransfer.DestinationService))
+			if (iOSDevice.Exists(nextTransfer.DestinationPath, nextTransfer.DestinationService))
 			{
 				if (Settings.Default.ifExistsAutoOverwrite == false)
 				{
@@ -600,13 +611,18 @@ namespace BDUT.Backend
 				int retry = 5;
 				// This is set on the type, not this instance, so it affects every device.
 				IDIDevice.AskBeforeOverwritingSameFile = false;
-				// Up to 5 attempts, 100 ms apart. After the last failure the item stays tried and
-				// the next pass moves on.
-				while (!_iOSDevice.CopyFromComputerToDevice(nextTransfer.SourcePath, nextTransfer.DestinationPath, nextTransfer.DestinationService))
+				// Up to 5 attempts, 100 ms apart. After the last failure the device is in an error
+				// state; a stopped or replaced thread tries no more and reports nothing.
+				while (!iOSDevice.CopyFromComputerToDevice(nextTransfer.SourcePath, nextTransfer.DestinationPath, nextTransfer.DestinationService))
 				{
 					retry--;
-					if (retry <= 0) 
+					if (_stopThreadNow || _transferThread != Thread.CurrentThread)
 						break;
+					if (retry <= 0)
+					{
+						ChangeStateAndNotify(ActionState.Error_Unknown);
+						break;
+					}
 					Thread.Sleep(100);
 				}
 			}
@@ -614,8 +630,9 @@ namespace BDUT.Backend
 
 		private void thread_HandleDone()
 		{
-			// Done ends the thread loop; AddFiles starts a new thread if more files arrive.
-			_stopThreadNow = true;
+			// Done, a block or an error ends this thread's loop; AddFiles starts a new thread if more
+			// files arrive, and that thread keeps running.
+			Interlocked.CompareExchange(ref _transferThread, null, Thread.CurrentThread);
 		}
 
 		private void UpdateTimeMeasures()

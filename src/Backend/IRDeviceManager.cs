@@ -132,12 +132,18 @@ namespace BDUT.Backend
 					irDev = new IRDevice(devNew);
 
 					_devices.Add(irDev);
-					_connectedDevices.Add(irDev);
+					lock (_connectedDevices)
+					{
+						_connectedDevices.Add(irDev);
+					}
 				}
 				else
 				{
 					irDev.HandleNewDeviceConnection(devNew);
-					_connectedDevices.Add(irDev);
+					lock (_connectedDevices)
+					{
+						_connectedDevices.Add(irDev);
+					}
 				}
 				
 				NotifyPropertyChanged("Devices");
@@ -163,8 +169,11 @@ namespace BDUT.Backend
 					{
 						dev.HandleDisconnect();
 						// Removing inside foreach is allowed only because the loop breaks right
-						// after.
-						_connectedDevices.Remove(dev);
+						// after. The lock keeps transfer threads from reading the list meanwhile.
+						lock (_connectedDevices)
+						{
+							_connectedDevices.Remove(dev);
+						}
 						NotifyPropertyChanged("Devices");
 						break;
 					}
@@ -185,8 +194,14 @@ namespace BDUT.Backend
 		/// </summary>
 		public void HandleTransferUpdate(bool isFromDevToComp, string devID, string compPath, string devPath, string devService, double fraction)
 		{
-			// Updates for an ID that is not connected are dropped.
-			foreach (IRDevice dev in _connectedDevices)
+			// Updates for an ID that is not connected are dropped. A copy of the list is walked,
+			// so a phone plugged in or out meanwhile does not break the walk.
+			IRDevice[] devices;
+			lock (_connectedDevices)
+			{
+				devices = _connectedDevices.ToArray();
+			}
+			foreach (IRDevice dev in devices)
 			{
 				if (dev.DeviceID == devID)
 				{
@@ -304,9 +319,9 @@ namespace BDUT.Backend
 				{
 					foreach (string sn in Settings.Default.BlacklistDeviceList)
 					{
-						// Only the first 40 characters of each entry are compared, and an entry
-						// shorter than 40 makes Substring throw.
-						if (sn.Substring(0, 40) == device.DeviceID)
+						// An entry is the 40-character ID followed by a name, so it matches when it
+						// starts with the device's ID; a shorter entry matches nothing.
+						if (sn.StartsWith(device.DeviceID, StringComparison.Ordinal))
 						{
 							inList = true;
 							break;

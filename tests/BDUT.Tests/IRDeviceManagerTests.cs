@@ -41,5 +41,14 @@ namespace BDUT.Tests
 
             Assert.Equal(expected, IRDeviceManager.Instance.IsDeviceBlacklisted(new IRDevice(deviceID)));
         }
+
+        [Fact]
+        public void AnEntryShorterThanAnIDIsPassedOver()
+        {
+            Settings.Default.BlacklistDevices = true;
+            Settings.Default.BlacklistDeviceList = new StringCollection { "Phone", ListedID + "Phone" };
+
+            Assert.True(IRDeviceManager.Instance.IsDeviceBlacklisted(new IRDevice(ListedID)));
+        }
     }
 }

@@ -82,13 +82,13 @@ namespace BDUT.UI.Preferences
                 Settings.Default.BlacklistDeviceList = new System.Collections.Specialized.StringCollection();
             }
 
-            // Each entry is the 40-character ID followed by the name stored with it, so every
-            // entry must be at least 40 characters long. For example, 40 hex characters plus
-            // "Phone" gives that ID and "Phone".
+            // Each entry is the 40-character ID followed by the name stored with it; a shorter
+            // entry is taken whole as the ID. For example, 40 hex characters plus "Phone" gives
+            // that ID and "Phone".
             foreach (String device in Settings.Default.BlacklistDeviceList)
             {
                 //parse device id and device name
-                String deviceID = device.Substring(0, 40);
+                String deviceID = device.Substring(0, Math.Min(40, device.Length));
                 // A name from the device manager wins. The stored suffix is used only when the
                 // manager returns null for this ID.
                 String deviceName = IRDeviceManager.Instance.GetDeviceNameFromID(deviceID);
