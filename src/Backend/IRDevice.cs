@@ -90,7 +90,7 @@ namespace BDUT.Backend
 				// Zero total means nothing is queued yet. Returning 0 avoids the NaN that 0.0 /
 				// 0.0 would give.
 				if (_overallTotalBytes == 0) { return 0; }
-				return (double)_overallBytesSoFar / (double)_overallTotalBytes; 
+				return (double)_overallBytesSoFar / _overallTotalBytes; 
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace BDUT.Backend
 			get
 			{
 				if (_currentTotalBytes == 0) { return 0; }
-				return (double)_currentBytesSoFar / (double)_currentTotalBytes; 
+				return (double)_currentBytesSoFar / _currentTotalBytes; 
 			}
 		}
 
@@ -658,7 +658,7 @@ namespace BDUT.Backend
 			{
 				// The rate covers only the interval since the previous update: 3,000,000 bytes in
 				// 1.5 seconds gives 2,000,000 bytes per second.
-				estimBytes      = (double)dBytes / dSeconds;
+				estimBytes      = dBytes / dSeconds;
 			}
 			// If no bytes arrived, the previous estimate is kept instead of dividing by zero.
 			if (estimBytes > 0)
@@ -677,8 +677,7 @@ namespace BDUT.Backend
 
 			// Elapsed time is counted from when the destination was confirmed, not from
 			// StartTransfers.
-			TimeSpan elapsed = now - _allTransferStartTime;
-			_elapsedSeconds = elapsed.TotalSeconds;
+			_elapsedSeconds = (now - _allTransferStartTime).TotalSeconds;
 		}
 		
 		public void HandleDisconnect()

@@ -124,7 +124,7 @@ namespace BDUT.UI.Main_Window
         {
             this.Dispatcher.Invoke(new Action(delegate()
             {
-                MessageBox.Show(string.Format("The trial for this software has expired.  Please register it now."),
+                MessageBox.Show("The trial for this software has expired.  Please register it now.",
                     "Bulk Device USB Transfer - DEMO EXPIRED",
                     MessageBoxButton.OK);
             }));
@@ -223,8 +223,7 @@ namespace BDUT.UI.Main_Window
 
         private void mi_ShowEULA_Click_1(object sender, RoutedEventArgs e)
         {
-            IREULAWindow aWindow = new IREULAWindow();
-            aWindow.ShowDialog();
+            new IREULAWindow().ShowDialog();
         }
 
         private void mi_GoToSelmelinCOM_Click_1(object sender, RoutedEventArgs e)

@@ -101,8 +101,7 @@ namespace BDUT.UI.Main_Window
         {
             // Progress of 1.0 or more shows blue, anything below green; the value must be a boxed
             // double or the cast throws.
-            Brush foreground = (double)value >= 1.0 ? Brushes.DodgerBlue : Brushes.ForestGreen;
-            return foreground;
+            return (double)value >= 1.0 ? Brushes.DodgerBlue : Brushes.ForestGreen;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
