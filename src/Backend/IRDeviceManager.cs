@@ -306,10 +306,10 @@ namespace BDUT.Backend
 		
 		public bool IsDeviceBlacklisted(IRDevice device)
 		{
-			bool doMakeBlacklist = Settings.Default.BlacklistDevices;
-			bool makeWhitelist   = Settings.Default.WhitelistDevices;
+			bool useBlacklist = Settings.Default.BlacklistDevices;
+			bool useWhitelist = Settings.Default.WhitelistDevices;
 			
-			if (doMakeBlacklist == false && makeWhitelist == false)
+			if (useBlacklist == false && useWhitelist == false)
 				return false;
 
 			bool inList = false;
@@ -330,11 +330,11 @@ namespace BDUT.Backend
 				}
 			}
 			
-			if (doMakeBlacklist && inList)
+			if (useBlacklist && inList)
 			{
 				return true;
 			}
-			else if (makeWhitelist && !inList)
+			else if (useWhitelist && !inList)
 			{
 				return true;
 			}

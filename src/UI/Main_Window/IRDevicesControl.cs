@@ -14,7 +14,7 @@ namespace BDUT.UI.Main_Window
             try
             {
                 dg_deviceList.ItemsSource = Backend.IRDeviceManager.Instance.Devices;
-                Backend.IRDeviceManager.Instance.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedEventHandler);
+                Backend.IRDeviceManager.Instance.PropertyChanged += new PropertyChangedEventHandler(DeviceManager_PropertyChanged);
             }
             catch (Exception e)
             {
@@ -24,7 +24,7 @@ namespace BDUT.UI.Main_Window
             }
         }
 
-        private void PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
+        private void DeviceManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Any device manager property change rebinds and refreshes the grid, and needs
             // IRBottomControl.SharedInstance to exist already.

@@ -117,20 +117,20 @@ namespace BDUT.UI.Preferences
 
             // Removing first keeps a reopened window from being subscribed twice. Removing a
             // handler that was never added does nothing.
-            IRDeviceManager.Instance.PropertyChanged -= this.PropertyChangedEventHandler;
-            IRDeviceManager.Instance.PropertyChanged += this.PropertyChangedEventHandler;
+            IRDeviceManager.Instance.PropertyChanged -= this.DeviceManager_PropertyChanged;
+            IRDeviceManager.Instance.PropertyChanged += this.DeviceManager_PropertyChanged;
         }
 
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
             // Unsubscribes so the device manager stops calling into a closed window.
-            IRDeviceManager.Instance.PropertyChanged -= this.PropertyChangedEventHandler;
+            IRDeviceManager.Instance.PropertyChanged -= this.DeviceManager_PropertyChanged;
             g_singleton = null;
         }
 
         //handle events when device list changes
-        void PropertyChangedEventHandler(Object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        void DeviceManager_PropertyChanged(Object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Devices")
             {
@@ -314,9 +314,9 @@ namespace BDUT.UI.Preferences
         {
             // Removing from the plain list raises no notifications, so SelectedItems stays
             // unchanged during the loop. The grid sees the removals only at the rebind below.
-            foreach (Object idx in dg_blacklistedDevices.SelectedItems)
+            foreach (Object item in dg_blacklistedDevices.SelectedItems)
             {
-                IRBlacklistDevice bd = idx as IRBlacklistDevice;
+                IRBlacklistDevice bd = item as IRBlacklistDevice;
                 if (bd != null)
                 {
                     BlacklistedDevices.Remove(bd);
